@@ -72,6 +72,21 @@ namespace Galvetec.Twitter.Tests
 		}
 
 		[Fact]
+		public void RemovesOnlyTheAccountsTweets()
+		{
+			var commit = Write("commit.json", CommitJson.Replace("\\nSecret fix [h]", ""));
+			var ana = Write("ana.json", Credentials("ana"));
+			Run("", "-credentials", ana, "-commit", commit, "+reply");
+			Run("", "-credentials", Write("bea.json", Credentials("bea")), "-commit", Write("one.json", """{ "message": "Bea's tweet", "changes": [] }"""));
+
+			var output = Run("\n\n\n", "-credentials", ana, "+remove");
+
+			Assert.Contains("--------------------------\n1 file added, 2 files modified and 1 file deleted\n--------------------------", output.Replace("\r", ""));
+			Assert.True(output.IndexOf("#128.2") < output.IndexOf("#128.1"));
+			Assert.StartsWith("Bea's tweet", (string)Assert.Single(Timeline())["Text"]);
+		}
+
+		[Fact]
 		public void SavedCredentialsAreReadBack()
 		{
 			Environment.CurrentDirectory = folder;

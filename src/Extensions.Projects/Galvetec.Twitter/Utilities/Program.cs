@@ -27,6 +27,7 @@ namespace Galvetec.Twitter
 		private const string replyFormatArg = "+replyFormat";
 		private const string replyArg = "+reply";
 		private const string hiddenCommitPlaceholderArg = "+hiddenCommitPlaceholder";
+		private const string removeArg = "+remove";
 
 		#endregion Private Constants
 
@@ -36,6 +37,12 @@ namespace Galvetec.Twitter
 		{
 			var credentialsFile = CommandLineEx.GetArgumentResult(args, credentialsFileArg);
 			var commitFile = CommandLineEx.GetArgumentResult(args, commitFileArg);
+
+			if (CommandLineEx.GetArgumentExists(args, removeArg))
+			{
+				RemoveAllTwitterPosts(credentialsFile);
+				return;
+			}
 
 			var tweetFormat = CommandLineEx.GetArgumentResult(args, tweetFormatArg, "[message][RETURN][RETURN][author_name] on [repository_name]/[branch]#[changeset]");
 			var replyFormat = CommandLineEx.GetArgumentResult(args, replyFormatArg, "[changes_long]");
