@@ -45,7 +45,7 @@ namespace Galvetec.Twitter.Tests
 		[Fact]
 		public void PostsEachLineOfTheCommitThenTheReply()
 		{
-			Run("", "-credentials", Write("credentials.json", Credentials("ana")), "-commit", Write("commit.json", CommitJson), "+reply");
+			Run("", "-credentials", Write("credentials.json", CredentialsJson("ana")), "-commit", Write("commit.json", CommitJson), "+reply");
 
 			var tweets = Timeline();
 			Assert.Equal(new[]
@@ -63,7 +63,7 @@ namespace Galvetec.Twitter.Tests
 		[InlineData(new[] { "-credentials", "credentials.json", "-commit", "missing.json" }, "Commit file does not exist.")]
 		public void MissingFilesArePrintedAndNothingIsPosted(string[] args, string message)
 		{
-			Write("credentials.json", Credentials("ana"));
+			Write("credentials.json", CredentialsJson("ana"));
 			Write("commit.json", CommitJson);
 			Environment.CurrentDirectory = folder;
 
@@ -75,9 +75,9 @@ namespace Galvetec.Twitter.Tests
 		public void RemovesOnlyTheAccountsTweets()
 		{
 			var commit = Write("commit.json", CommitJson.Replace("\\nSecret fix [h]", ""));
-			var ana = Write("ana.json", Credentials("ana"));
+			var ana = Write("ana.json", CredentialsJson("ana"));
 			Run("", "-credentials", ana, "-commit", commit, "+reply");
-			Run("", "-credentials", Write("bea.json", Credentials("bea")), "-commit", Write("one.json", """{ "message": "Bea's tweet", "changes": [] }"""));
+			Run("", "-credentials", Write("bea.json", CredentialsJson("bea")), "-commit", Write("one.json", """{ "message": "Bea's tweet", "changes": [] }"""));
 
 			var output = Run("\n\n\n", "-credentials", ana, "+remove");
 
@@ -126,7 +126,7 @@ namespace Galvetec.Twitter.Tests
 
 		#region Private Methods
 
-		private static string Credentials(string account)
+		private static string CredentialsJson(string account)
 		{
 			return $@"{{ ""consumerKey"": ""ck"", ""consumerSecret"": ""cs"", ""userAccessToken"": ""{account}"", ""userAccessSecret"": ""as"" }}";
 		}
