@@ -16,7 +16,7 @@ namespace Galvetec.Twitter.Tests
 		#region Private Fields
 
 		private const string CommitJson = """
-			{ "message": "Fix the login redirect\nAdd tests for the session store that cover every expiry branch and the cleanup job too\nSecret fix [h]",
+			{ "message": "Fix the login redirect\n\nAdd tests for the session store that cover every expiry branch and the cleanup job too\n",
 			  "changeset": "128", "author_name": "Ana Lima", "repository_name": "webshop", "branch": "main",
 			  "changes": [ { "path": "a", "type": "Added" }, { "path": "b", "type": "Modified" }, { "path": "c", "type": "Modified" }, { "path": "d", "type": "Deleted" } ] }
 			""";
@@ -52,10 +52,9 @@ namespace Galvetec.Twitter.Tests
 			{
 				"Fix the login redirect\n\nAna Lima on webshop/main#128.1",
 				"Add tests for the session store that cover every expiry branch and the cleanu...\n\nAna Lima on webshop/main#128.2",
-				"This commit has been marked as private, so it is hidden.\n\nAna Lima on webshop/main#128.3",
 				"1 file added, 2 files modified and 1 file deleted"
 			}, tweets.Select(x => (string)x["Text"]));
-			Assert.Equal(tweets[0]["Id"], tweets[3]["InReplyToStatusId"]);
+			Assert.Equal(tweets[0]["Id"], tweets[2]["InReplyToStatusId"]);
 		}
 
 		[Theory]
@@ -74,7 +73,7 @@ namespace Galvetec.Twitter.Tests
 		[Fact]
 		public void RemovesOnlyTheAccountsTweets()
 		{
-			var commit = Write("commit.json", CommitJson.Replace("\\nSecret fix [h]", ""));
+			var commit = Write("commit.json", CommitJson);
 			var ana = Write("ana.json", CredentialsJson("ana"));
 			Run("", "-credentials", ana, "-commit", commit, "+reply");
 			Run("", "-credentials", Write("bea.json", CredentialsJson("bea")), "-commit", Write("one.json", """{ "message": "Bea's tweet", "changes": [] }"""));
@@ -120,6 +119,16 @@ namespace Galvetec.Twitter.Tests
 			Assert.Equal(280, text.Length);
 			Assert.StartsWith("7 " + new string('x', 77) + "... ", text);
 			Assert.EndsWith("...", text);
+		}
+
+		[Fact]
+		public void ACommitMarkedOnAnyLineIsPostedAsOneHiddenTweet()
+		{
+			var commit = new Commit { changeset = "7", message = "Fix the login redirect\nKeep the token out of the logs [H]\n", changes = new List<Commit.Change>() };
+
+			Program.PostCommits("[message] #[changeset]", "[changeset] [message]", true, "Hidden.", commit);
+
+			Assert.Equal(new[] { "Hidden. #7", "7 Hidden." }, Timeline().Select(x => (string)x["Text"]));
 		}
 
 		#endregion Public Methods

@@ -192,7 +192,7 @@ namespace Galvetec.Twitter
 
 			var text = "";
 
-			var messageSplitted = commit.message.Split('\n');
+			var messageSplitted = commit.message.ToLower().Contains("[h]") ? new[] { commit.message } : commit.message.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).DefaultIfEmpty("").ToArray();
 			var currentCommitLine = 0;
 
 			if (messageSplitted.Length > 1)
