@@ -119,12 +119,10 @@ namespace Galvetec.Twitter
 
 			if (text.ToLower().Contains("[h]"))
 			{
-				text = hiddenCommitPlaceholder;
-				return text;
+				return hiddenCommitPlaceholder;
 			}
 
-			text = text.Truncate(MaximumCommitMessageLength, "...");
-			return text;
+			return text.Truncate(MaximumCommitMessageLength, "...");
 		}
 
 		public static string ChangesShort(Commit commit)
